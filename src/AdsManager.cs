@@ -62,16 +62,16 @@ public class AdsManager : GenericSingleton<AdsManager> {
 
 	/// <summary>
 	/// Run from the component's context menu in the editor. It overwrites the serialized ids with
-	/// placeholders, and test mode replaces these at start.
+	/// ProductInfo's, and test mode replaces these at start.
 	/// </summary>
 	[ContextMenu("Get Ad-Ids (ProdcutInfo)")]
 	public void FncGetAdIdsFromProductInfo() {
-		ClsAdmob.AppId = "YOUR_ADMOB_APP_ID";
-		ClsAdmob.BannerId = "YOUR_ADMOB_BANNER_ID";
-		ClsAdmob.InterstitialId = "YOUR_ADMOB_INTERSTITIAL_ID";
-		ClsAdmob.InterstitialSplashId = "YOUR_ADMOB_INTERSTITIAL_SPLASH_ID";
-		ClsAdmob.RewardedVideoId = "";
-		ClsUnity.AppId = "YOUR_UNITY_GAME_ID";
+		ClsAdmob.AppId = ProductInfo.AdmobAppId;
+		ClsAdmob.BannerId = ProductInfo.AdmobBannerId;
+		ClsAdmob.InterstitialId = ProductInfo.AdmobInterstitialId;
+		ClsAdmob.InterstitialSplashId = ProductInfo.AdmobInterstitialSplashId;
+		ClsAdmob.RewardedVideoId = ProductInfo.AdmobRewardedVideoId;
+		ClsUnity.AppId = ProductInfo.UnityAppId;
 		return;
 	}
 
@@ -489,7 +489,7 @@ public class AdsManager : GenericSingleton<AdsManager> {
 	public void HandleInterstitialSplashClosed(object sender, EventArgs args) {
 		print("HandleInterstitialClosed event received");
 		#region UI TEST: For Google Ad requested
-		RequestAdmobInterstitial();
+		RequestAdmobInterstitialSplash();
 		#endregion
 	}
 

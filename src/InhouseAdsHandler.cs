@@ -584,7 +584,7 @@ public class InhouseAdsHandler : MonoBehaviour
 
     public void UiUpdateAds()
     {
-
+        checkForUpdates();
     }
 
     public void UiLoadScene(int id)
