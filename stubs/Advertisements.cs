@@ -1,5 +1,6 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): no ad server is asked. It is ready once
-// initialised with a game id; Show plays the ad at once, and a placement calls back Finished.
+// initialised with a game id, and fails with a message without one; Show plays the ad at once,
+// and a placement calls back Finished.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -20,7 +21,10 @@ namespace UnityEngine.Advertisements
         public static void Initialize(string gameId, bool testMode)
         {
             Advertisement.gameId = gameId;
-            Debug.Log("Unity Ads: initialised with " + gameId + (testMode ? " in test mode" : ""));
+            if (string.IsNullOrEmpty(gameId))
+                Debug.LogError("Unity Ads: failed to initialise: no game id");
+            else
+                Debug.Log("Unity Ads: initialised with " + gameId + (testMode ? " in test mode" : ""));
         }
 
         public static bool IsReady() => IsReady(null);
