@@ -57,8 +57,11 @@ public static class Example
         : go.GetComponent<CanvasGroup>() is CanvasGroup group ? group.alpha >= 1
         : go.GetComponent<Button>() == null && go.GetComponent<MonoBehaviour>() == null;
 
-    static string Colour(GameObject go) =>
-        go.GetComponent<Image>()?.color is Color colour && (colour.Equals(Color.green) || colour.Equals(Color.red)) ? (colour.g > 0 ? " green" : " red") : "";
+    static string Colour(GameObject go)
+    {
+        var colour = go.GetComponent<Image>()?.color;
+        return colour.Equals(Color.green) ? " green" : colour.Equals(Color.red) ? " red" : "";
+    }
 
     // One start of the game on a device: its data folder, this app's id, the installed apps, and
     // scene 0, which a LoadScene(0) builds again.

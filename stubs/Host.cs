@@ -67,7 +67,7 @@ namespace UnityEngine
                 End(coroutine);
         }
 
-        static void End(Coroutine coroutine)
+        internal static void End(Coroutine coroutine)
         {
             coroutine.done = true;
             coroutines.Remove(coroutine);

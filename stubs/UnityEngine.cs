@@ -198,7 +198,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
 
-        public void StopCoroutine(IEnumerator routine) => Host.coroutines.RemoveAll(c => c.routine == routine);
+        public void StopCoroutine(IEnumerator routine) => Host.coroutines.FindAll(c => c.routine == routine).ForEach(Host.End);
 
         public static void print(object message) => Debug.Log(message);
     }
