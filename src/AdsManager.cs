@@ -18,10 +18,10 @@ public class AdsManager : GenericSingleton<AdsManager> {
 
 	private float mainMenuLoadDelay = 2f;
 	/// <summary>
-	/// Cleared only by FncShowRewarded. Once a reward has been paid, Admob close and load-failure
-	/// events report nothing until the next show.
+	/// Cleared only by FncShowRewarded. Before the first show, and once a reward has been paid,
+	/// Admob close and load-failure events report nothing until the next show.
 	/// </summary>
-	private bool isRewardedAdFinished = false;
+	private bool isRewardedAdFinished = true;
 
 	#region UI EDIT: Some Delegates Added
 	private delegate void DelegateShowBanner();

@@ -128,8 +128,9 @@ public class InhouseAdsHandler : MonoBehaviour
         }
         else if (PlayerPrefs.GetString(Prefs.AccountUrl) != configFileUrl)
         {
-            // Clears every PlayerPrefs key in the game, not only the ad keys.
-            PlayerPrefs.DeleteAll();
+            // Clears only the ad keys; the rest of the game's saved data stays.
+            PlayerPrefs.DeleteKey(Prefs.MainAdId);
+            PlayerPrefs.DeleteKey(Prefs.BackAdId);
             PlayerPrefs.SetString(Prefs.AccountUrl, configFileUrl);
             return true;
         }
@@ -284,7 +285,13 @@ public class InhouseAdsHandler : MonoBehaviour
         // nothing until the descriptor is fetched here.
         if (!forceReplace && !_updatesChecked)
         {
+            var cachedDesc = _currentDesc;
             yield return StartCoroutine(DownloadJsonDescriptor());
+            // A newer list replaced the config and has been shown by updateMoreAppsPage already.
+            if (_currentDesc != cachedDesc)
+            {
+                yield break;
+            }
         }
 
         if (!showAds)
@@ -294,7 +301,7 @@ public class InhouseAdsHandler : MonoBehaviour
 
         string PackageName = Application.identifier;
 
-        if (_currentDesc.Version > 0)
+        if (_currentDesc.Version > 0 && _currentDesc.AppsCount > 0)
         {
             int adsId;
 
@@ -308,8 +315,9 @@ public class InhouseAdsHandler : MonoBehaviour
                 }
                 // Skips entries that are not main ads, are this app itself, or are already
                 // installed, wrapping past the end to index 0. Each skipped index is added to the
-                // list, so after AppsCount skips the whole coroutine ends. That also leaves back
-                // ads and the later update check undone.
+                // list, cleared for each search, so after AppsCount skips the whole coroutine ends.
+                // That also leaves back ads and the later update check undone.
+                installedMainAdApps.Clear();
                 while (_currentDesc.Items[adsId].AdType != "MainAd" || (PackageName == _currentDesc.Items[adsId].Id || IsAppInstalled(_currentDesc.Items[adsId].Id)))
                 {
                     installedMainAdApps.Add(adsId);
@@ -363,6 +371,7 @@ public class InhouseAdsHandler : MonoBehaviour
 
                     // Same skip rule as for main ads, with the "BackAd" type. Hitting AppsCount
                     // skips ends the coroutine with any remaining back slots left hidden.
+                    installedBackAdApps.Clear();
                     while (_currentDesc.Items[adsId].AdType != "BackAd" || (PackageName == _currentDesc.Items[adsId].Id || IsAppInstalled(_currentDesc.Items[adsId].Id)))
                     {
                         installedBackAdApps.Add(adsId);
@@ -444,7 +453,8 @@ public class InhouseAdsHandler : MonoBehaviour
         targetImage.color = new Color(255, 255, 255, 255);
         targetImage.sprite = item.sprite;
         Button button = targetImage.GetComponent<Button>();
-        // Listeners are added, not replaced, so each ShowAd call on the same image adds one more.
+        // The listener of an ad shown before on this image is replaced, so a tap opens one app.
+        button.onClick.RemoveAllListeners();
         if (CnvInstallApp == null)
         button.onClick.AddListener(item.btnAction);
         else

@@ -264,10 +264,10 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value);
 
-        public static void DeleteAll()
+        public static void DeleteKey(string key)
         {
-            Prefs.Clear();
-            File.WriteAllText(file, "{}");
+            Prefs.Remove(key);
+            File.WriteAllText(file, JsonSerializer.Serialize(prefs));
         }
     }
 
@@ -432,6 +432,8 @@ namespace UnityEngine.Events
         readonly List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => calls.Add(call);
+
+        public void RemoveAllListeners() => calls.Clear();
 
         public void Invoke()
         {

@@ -83,18 +83,24 @@ public class AdsTests : SceneTest
     }
 
     [Fact]
-    public void WithNoAdReadyNothingShowsTheRewardedButtonHidesAndALoadFailureReportsFailed()
+    public void WithNoAdReadyNothingShowsTheRewardedButtonHidesAndOnlyAnAskedForVideoReportsFailedOrSkipped()
     {
         Launch();
         Manager.ClsAdmob.IsTest = false;
         Manager.IncludedAdNetworks = new List<AdNetworks> { AdNetworks.Admob };
         Host.RunUntilIdle();
-        Assert.Equal(new[] { "Reward result: Failed" }, Lines("Reward result"));
+        Assert.Empty(Lines("Reward result"));
 
         Tap("Interstitial", "InterstitialSplash", "ShowRewarded", "UnityAd");
         Manager.FncShowInterstitial(new List<AdNetworks> { AdNetworks.Unity });
         Assert.Equal(0, Count("showing"));
         Assert.False(Scene("Rewarded").activeSelf);
+
+        // A video is asked for; the plugin closes one without a reward, and its reload fails.
+        Manager.FncShowRewarded(null);
+        Manager.HandleRewardBasedVideoClosed(null, EventArgs.Empty);
+        Assert.Equal(new[] { "Reward result: Failed", "Reward result: Skipped" }, Lines("Reward result"));
+        Assert.Equal(30000, Coins);
     }
 
     [Fact]
@@ -105,15 +111,6 @@ public class AdsTests : SceneTest
         Assert.Equal(new[] { "Reward result: Finished" }, Lines("Reward result"));
         Assert.Equal(30500, Coins);
         Assert.Equal(2, Count("RewardBasedVideoAd: loaded"));
-    }
-
-    [Fact]
-    public void AdmobCloseWithoutARewardReportsSkippedAndPaysNothing()
-    {
-        Start();
-        Manager.HandleRewardBasedVideoClosed(null, EventArgs.Empty);
-        Assert.Equal(new[] { "Reward result: Skipped" }, Lines("Reward result"));
-        Assert.Equal(30000, Coins);
     }
 
     [Fact]

@@ -60,7 +60,10 @@ public class InhouseAdsTests : SceneTest
         Get<InhouseAdsHandler>("InhouseAds").CnvInstallApp = null;
         Host.RunUntilIdle();
         Tap("MainAd");
-        Assert.Equal(new[] { "Application.OpenURL: market://details?id=com.a" }, Lines("Application.OpenURL"));
+        Serve(2, App("MainAd", "com.b"));
+        Tap("UpdateAds", "MainAd");
+        Assert.Equal(new[] { "Application.OpenURL: market://details?id=com.a", "Application.OpenURL: market://details?id=com.b" },
+            Lines("Application.OpenURL"));
     }
 
     [Fact]
@@ -86,7 +89,7 @@ public class InhouseAdsTests : SceneTest
         Start(first);
         string newer = Path.Combine(data, "newer.png");
         File.WriteAllBytes(newer, new byte[] { 2 });
-        Serve(2, App("MainAd", "com.b", newer));
+        Serve(2, App("MainAd", "com.b", newer), App("MainAd", "com.c"));
         Start(first);
         Assert.Contains("com.b", File.ReadAllText(Utils.GetSettingsFilePath()));
         Assert.Equal(new byte[] { 2 }, File.ReadAllBytes(Utils.GetImagePath(0)));
@@ -96,7 +99,7 @@ public class InhouseAdsTests : SceneTest
         File.WriteAllBytes(other, new byte[] { 3 });
         Start(Serve(File.ReadAllText(new Uri(first).LocalPath).Replace(newer, other), "Other.json"));
         Assert.Equal(new byte[] { 3 }, File.ReadAllBytes(Utils.GetImagePath(0)));
-        Assert.False(PlayerPrefs.HasKey("TotalCoins"));
+        Assert.Equal(30000, Coins);
     }
 
     [Fact]
@@ -123,9 +126,9 @@ public class InhouseAdsTests : SceneTest
     [Fact]
     public void MenuUpdatesTheAdsLoadsTheSceneAndQuits()
     {
-        string url = Serve(1, App("MainAd", "com.a"));
+        string url = Serve(1, App("MainAd", ProductInfo.PackageName), App("MainAd", "com.a"));
         Start(url);
-        Serve(2, App("MainAd", "com.b"));
+        Serve(2, App("MainAd", ProductInfo.PackageName), App("MainAd", "com.b"));
         Tap("UpdateAds");
         Assert.Contains("com.b", File.ReadAllText(Utils.GetSettingsFilePath()));
         Assert.Equal("com.b", OpenedApp("MainAd"));
