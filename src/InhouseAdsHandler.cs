@@ -307,7 +307,7 @@ public class InhouseAdsHandler : MonoBehaviour
 
             if(showMainAds)
             {
-                adsId = (PlayerPrefs.GetInt("MainAdId"));
+                adsId = PlayerPrefs.GetInt(Prefs.MainAdId);
                 // A stored index can be out of range after the list shrinks, so it restarts at 0.
                 if (adsId >= _currentDesc.AppsCount || adsId < 0)
                 {
@@ -318,7 +318,7 @@ public class InhouseAdsHandler : MonoBehaviour
                 // list, cleared for each search, so after AppsCount skips the whole coroutine ends.
                 // That also leaves back ads and the later update check undone.
                 installedMainAdApps.Clear();
-                while (_currentDesc.Items[adsId].AdType != "MainAd" || (PackageName == _currentDesc.Items[adsId].Id || IsAppInstalled(_currentDesc.Items[adsId].Id)))
+                while (_currentDesc.Items[adsId].AdType != Prefs.MainAd || (PackageName == _currentDesc.Items[adsId].Id || IsAppInstalled(_currentDesc.Items[adsId].Id)))
                 {
                     installedMainAdApps.Add(adsId);
                     if (installedMainAdApps.Count >= _currentDesc.AppsCount)
@@ -353,11 +353,11 @@ public class InhouseAdsHandler : MonoBehaviour
                     adsId = 0;
                 }
 
-                PlayerPrefs.SetInt("MainAdId",adsId);
+                PlayerPrefs.SetInt(Prefs.MainAdId,adsId);
             }
             if(showBackAds)
             {
-                adsId = (PlayerPrefs.GetInt("BackAdId"));
+                adsId = PlayerPrefs.GetInt(Prefs.BackAdId);
                 if (adsId >= _currentDesc.AppsCount || adsId < 0)
                 {
                     adsId = 0;
@@ -372,7 +372,7 @@ public class InhouseAdsHandler : MonoBehaviour
                     // Same skip rule as for main ads, with the "BackAd" type. Hitting AppsCount
                     // skips ends the coroutine with any remaining back slots left hidden.
                     installedBackAdApps.Clear();
-                    while (_currentDesc.Items[adsId].AdType != "BackAd" || (PackageName == _currentDesc.Items[adsId].Id || IsAppInstalled(_currentDesc.Items[adsId].Id)))
+                    while (_currentDesc.Items[adsId].AdType != Prefs.BackAd || (PackageName == _currentDesc.Items[adsId].Id || IsAppInstalled(_currentDesc.Items[adsId].Id)))
                     {
                         installedBackAdApps.Add(adsId);
                         if (installedBackAdApps.Count >= _currentDesc.AppsCount)
@@ -403,7 +403,7 @@ public class InhouseAdsHandler : MonoBehaviour
 
                     // Saved after every slot, so a run that ends early still keeps the progress
                     // made so far.
-                    PlayerPrefs.SetInt("BackAdId", adsId);
+                    PlayerPrefs.SetInt(Prefs.BackAdId, adsId);
                 }
             }
             
