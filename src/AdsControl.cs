@@ -28,5 +28,5 @@ public class ClassUnity
     /// <summary>
     /// Default placement name; an inspector value saved in the scene takes precedence.
     /// </summary>
-    public string RewardedZone = "rewardedVideo";
+    public string RewardedZone = ProductInfo.UnityRewardedZone;
 }

@@ -98,11 +98,11 @@ public class AdsManager : GenericSingleton<AdsManager> {
 				// Test ids must be set before Initialize and before the requests below, because
 				// every request reads its id from ClsAdmob.
 				if (ClsAdmob.IsTest) {
-					ClsAdmob.AppId = "ca-app-pub-3940256099942544~3347511713";
-					ClsAdmob.BannerId = "ca-app-pub-3940256099942544/6300978111";
-					ClsAdmob.InterstitialId = "ca-app-pub-3940256099942544/1033173712";
-					ClsAdmob.InterstitialSplashId = "ca-app-pub-3940256099942544/1033173712";
-					ClsAdmob.RewardedVideoId = "ca-app-pub-3940256099942544/5224354917";
+					ClsAdmob.AppId = ProductInfo.TestAdmobAppId;
+					ClsAdmob.BannerId = ProductInfo.TestAdmobBannerId;
+					ClsAdmob.InterstitialId = ProductInfo.TestAdmobInterstitialId;
+					ClsAdmob.InterstitialSplashId = ProductInfo.TestAdmobInterstitialId;
+					ClsAdmob.RewardedVideoId = ProductInfo.TestAdmobRewardedVideoId;
 				}
 				MobileAds.Initialize(ClsAdmob.AppId);
 
@@ -128,9 +128,9 @@ public class AdsManager : GenericSingleton<AdsManager> {
 				// rewarded zone is always overwritten.
 				if (ClsUnity.IsTest) {
 				if (ClsUnity.AppId == "") {
-						ClsUnity.AppId = "33675";
+						ClsUnity.AppId = ProductInfo.TestUnityAppId;
 				}
-					ClsUnity.RewardedZone = "rewardedVideo";
+					ClsUnity.RewardedZone = ProductInfo.TestUnityRewardedZone;
 				}
 				UnityEngine.Advertisements.Advertisement.Initialize(ClsUnity.AppId, ClsUnity.IsTest);
 			}
@@ -618,10 +618,10 @@ public class AdsManager : GenericSingleton<AdsManager> {
 	}
 
 	public void ShowRewardedAd() {
-		// Uses the literal zone that test mode also assigns, not ClsUnity.RewardedZone.
-		if (UnityEngine.Advertisements.Advertisement.IsReady("rewardedVideo")) {
+		// Uses ProductInfo's zone, which test mode also assigns, not ClsUnity.RewardedZone.
+		if (UnityEngine.Advertisements.Advertisement.IsReady(ProductInfo.UnityRewardedZone)) {
 			var options = new UnityEngine.Advertisements.ShowOptions { resultCallback = UnityAdCallbackHandleShowResult };
-			UnityEngine.Advertisements.Advertisement.Show("rewardedVideo", options);
+			UnityEngine.Advertisements.Advertisement.Show(ProductInfo.UnityRewardedZone, options);
 		}
 	}
 
