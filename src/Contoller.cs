@@ -124,7 +124,7 @@ public class Contoller : MonoBehaviour
 
     public void UiAccelerate(bool isOn)
     {
-        AccelerationIndicator.Static.isAccelerationPressed = isOn ? true : false;
+        AccelerationIndicator.Static.isAccelerationPressed = isOn;
         if (!isOn)
         {
             // Releasing accelerate lowers isDoubleSpeed by a quarter of the frame time, about

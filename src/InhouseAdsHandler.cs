@@ -219,7 +219,7 @@ public class InhouseAdsHandler : MonoBehaviour
         }
         // Only a downloaded descriptor sets this flag. A version of 0, or a missing version that
         // reads as 0, keeps ads hidden.
-        showAds = (dlDesc.Version > 0) ? true : false;
+        showAds = dlDesc.Version > 0;
 
         // If ads-list file exists, load it
         if (Utils.ConfigFileExists())
